@@ -14,6 +14,7 @@ namespace KNmHeliqWCF
     public class Server : IKNmHeliqWCF
     {
         private static readonly Dictionary<string, List<string>> Providers = new Dictionary<string, List<string>>();
+        private static readonly List<KeyValuePair<ServiceHostBase, IContextChannel>> Sessions = new List<KeyValuePair<ServiceHostBase, IContextChannel>>();
         private bool logged;
         private object company;
 
@@ -21,6 +22,15 @@ namespace KNmHeliqWCF
         {
             var host = new ServiceHost(typeof(Server));
             host.AddServiceEndpoint(typeof(IKNmHeliqWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmHeliqWCF");
+            host.Closing += (sender, e) =>
+            {
+                // Mono leaves a closed host's sessions open: end them, as a restart of the real server does.
+                lock (Sessions)
+                {
+                    Sessions.FindAll(session => session.Key == host).ForEach(session => session.Value.Abort());
+                    Sessions.RemoveAll(session => session.Key == host);
+                }
+            };
             host.Open();
             return host;
         }
@@ -108,6 +118,7 @@ namespace KNmHeliqWCF
                 return 1;
             }
             logged = true;
+            lock (Sessions) Sessions.Add(new KeyValuePair<ServiceHostBase, IContextChannel>(OperationContext.Current.Host, OperationContext.Current.Channel));
             pDataOUT = new object[] { pDataIN[0] };
             return 0;
         }
