@@ -88,15 +88,8 @@ namespace AppServerBridge
             {
                 InicializaServer();
 
-                l_acceso = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (l_acceso == null)
-                {
-                    return DBNull.Value;
-                }
-                else
-                {
-                    return l_acceso;
-                }
+                // El servidor pudo aplicar los cambios sin alcanzar a responder: no se reenvian
+                throw new COMException(ex.GetType().FullName + Message);
             }
             catch (System.Exception ex)
             {
@@ -322,13 +315,13 @@ namespace AppServerBridge
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException ex)
             {
                 p_data_out = 0;
                 p_txtError = ex.Message;
-                return 0;
+                return 1;
             }
             catch (System.Exception ex)
             {
@@ -528,11 +521,8 @@ namespace AppServerBridge
             catch (TimeoutException ex)
             {
                 InicializaServer();
-                var auxIN = (object[])pDataIN;
-                var l_retorno = com.EjecutarSQL(auxIN, out var auxOUT, out pStError);
-                pDataOUT = auxOUT;
-
-                return l_retorno;
+                // El servidor pudo ejecutar la sentencia sin alcanzar a responder: no se reenvia
+                throw new COMException(ex.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

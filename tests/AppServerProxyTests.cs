@@ -169,8 +169,10 @@ public class AppServerProxyTests : IClassFixture<ServerFixture>, IDisposable
             host.Close();
             host = Server.Start(port);
             Assert.Equal("a", Records(lost, "PERDIDA"));
+            host.Close();
+            Assert.Equal(1, lost.ProgramLogin(new object[] { "ana", "clave" }, out _, out var error));
+            Assert.NotEmpty(error);
         }
-        host.Close();
     }
 
     [Fact]

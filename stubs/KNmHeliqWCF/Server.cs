@@ -21,7 +21,7 @@ namespace KNmHeliqWCF
         public static ServiceHost Start(int port)
         {
             var host = new ServiceHost(typeof(Server));
-            host.AddServiceEndpoint(typeof(IKNmHeliqWCF), new NetTcpBinding(SecurityMode.None), "net.tcp://localhost:" + port + "/KNmHeliqWCF");
+            host.AddServiceEndpoint(typeof(IKNmHeliqWCF), new NetTcpBinding(SecurityMode.Transport), "net.tcp://localhost:" + port + "/KNmHeliqWCF");
             host.Closing += (sender, e) =>
             {
                 // Mono leaves a closed host's sessions open: end them, as a restart of the real server does.
