@@ -6,7 +6,7 @@ namespace AppServerBridge
     [Guid("37DE532C-4F1C-4682-BF5E-F1189FC1D431")]
     public interface IAppServerProxy
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string servidor, string servicio);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         System.DateTime BuscarFechaServidor();
