@@ -46,20 +46,19 @@ namespace AppServerBridge
 
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
-            Object l_llave;
-            Object l_acceso;
+            Object l_ret;
 
             try
             {
-                l_llave = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                l_ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
 
-                if (l_llave == null)
+                if (l_ret == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return l_llave;
+                    return l_ret;
                 }
             }
 
@@ -73,14 +72,14 @@ namespace AppServerBridge
                 // Se pudo cerrar la sesion por algun fallo de conexion, por encargar el servicio idle
                 InicializaServer();
 
-                l_acceso = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                if (l_acceso == null)
+                l_ret = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                if (l_ret == null)
                 {
                     return DBNull.Value;
                 }
                 else
                 {
-                    return l_acceso;
+                    return l_ret;
                 }
 
             }
