@@ -109,7 +109,7 @@ namespace AppServerBridge
             }
 
             object[] l_paramsAux;
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
             {
                 l_paramsAux = (object[])Params;
             }
@@ -447,9 +447,7 @@ namespace AppServerBridge
             try
             {
                 object[] auxIN = (object[])pDataIN;
-                int l_retorno = com.GenerarRMT(auxIN);
-
-                return l_retorno;
+                return com.GenerarRMT(auxIN);
             }
             catch (FaultException ex)
             {
